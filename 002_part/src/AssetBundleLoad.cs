@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AssetBundleLoad : MonoBehaviour
+{
+	public string BundlePath;
+	public bool InstantiateGO;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ProjectLoad : MonoBehaviour
+{
+	public string PrjPath;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ProjectSave : MonoBehaviour
+{
+	public string PrjPath;
+}
