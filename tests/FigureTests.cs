@@ -35,6 +35,12 @@ public class FigureTests : Scene
 	public void PanelEditsReachTheBody()
 	{
 		Transform body = Part("Body");
+		//while a file dialog holds the mouse the panel takes no input
+		FGUI.LOCKMOUSE = true;
+		Host.Answer("toggle", false);
+		Frames();
+		Assert.True(body.rigidbody.useGravity);
+		FGUI.LOCKMOUSE = false;
 		Host.Answer("toggle", false);
 		Frames();
 		Assert.False(body.rigidbody.useGravity);

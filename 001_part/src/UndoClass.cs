@@ -23,23 +23,23 @@ public class UndoClass
 	
 	public static void Undo()
 	{
-		if(undosteps.Count > 0)
-		{
-			MonoBehaviour owner = undosteps[undosteps.Count - 1];
-			undosteps.RemoveAt(undosteps.Count - 1);
-			redosteps.Add(owner);
-			owner.SendMessage("Undo", SendMessageOptions.DontRequireReceiver);
-		}
+		Step(undosteps, redosteps, "Undo");
 	}
 	
 	public static void Redo()
 	{
-		if(redosteps.Count > 0)
+		Step(redosteps, undosteps, "Redo");
+	}
+	
+	//moves the newest step across and hands it back to its component
+	static void Step(List<MonoBehaviour> from, List<MonoBehaviour> to, string method)
+	{
+		if(from.Count > 0)
 		{
-			MonoBehaviour owner = redosteps[redosteps.Count - 1];
-			redosteps.RemoveAt(redosteps.Count - 1);
-			undosteps.Add(owner);
-			owner.SendMessage("Redo", SendMessageOptions.DontRequireReceiver);
+			MonoBehaviour owner = from[from.Count - 1];
+			from.RemoveAt(from.Count - 1);
+			to.Add(owner);
+			owner.SendMessage(method, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
