@@ -30,14 +30,14 @@ public class FileGUI : MonoBehaviour
 			{
 				libdir = Path.GetDirectoryName(libdir) ?? libdir;
 			}
-			foreach(string d in FileIO.LibElements.SelectMany(e => e.Dirs).Distinct().Where(d => Path.GetDirectoryName(d) == libdir).ToList())
+			foreach(string d in FileIO.LibElements.SelectMany(e => e.Dirs).Distinct().Where(d => Path.GetDirectoryName(d) == libdir))
 			{
 				if(GUILayout.Button(Path.GetFileName(d)))
 				{
 					libdir = d;
 				}
 			}
-			foreach(FileIO.LibraryElements e in FileIO.LibElements.Where(e => e.Dirs.Last() == libdir).ToList())
+			foreach(FileIO.LibraryElements e in FileIO.LibElements.Where(e => e.Dirs.Last() == libdir))
 			{
 				if(GUILayout.Button(new GUIContent(e.name, e.Thumbnail)))
 				{
@@ -49,7 +49,7 @@ public class FileGUI : MonoBehaviour
 		{
 			if(no == 1)
 			{
-				foreach(FileIO.Projects p in FileIO.currentprojects.ToList())
+				foreach(FileIO.Projects p in FileIO.currentprojects)
 				{
 					if(GUILayout.Button(p.name))
 					{
