@@ -1,0 +1,98 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ModelTests : Scene
+{
+	GameObject[] got;
+
+	//writes the model file, with the picture t.png beside it, and imports it with a collider and a callback
+	GameObject[] Import(string file, string text)
+	{
+		Texture2D t = new Texture2D(2, 2);
+		t.SetPixel(0, 0, new Color(1, 0, 0));
+		File.WriteAllBytes(Path.Combine(Root, "t.png"), t.EncodeToPNG());
+		File.WriteAllText(Path.Combine(Root, file), text);
+		got = null;
+		FileIO.Load3d(Path.Combine(Root, file), true, true, g => got = g);
+		Frames(2);
+		return got;
+	}
+
+	static Mesh MeshOf(GameObject go)
+	{
+		Assert.Same(go.GetComponent<MeshFilter>().sharedMesh, go.GetComponent<MeshCollider>().sharedMesh);
+		return go.GetComponent<MeshFilter>().sharedMesh;
+	}
+
+	[Fact]
+	public void ObjGroupsMaterialsAndTexture()
+	{
+		File.WriteAllText(Path.Combine(Root, "m.mtl"), "newmtl red\nKd 1 0 0\nmap_Kd t.png\nnewmtl rough\nbump -bm 2 t.png\n");
+		string obj = "mtllib m.mtl\nv 0 0 0\nv 20 0 0\nv 20 10 0\nv 0 10 0\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nvn 0 0 1\ng a\nusemtl red\nf 1/1/1 2/2/1 3/3/1 4/4/1\ng b\nusemtl rough\nf -4 -3 -1\n";
+		GameObject[] gos = Import("m.obj", obj);
+		Assert.Equal(new[] { "a", "b" }, gos.Select(g => g.name));
+		Mesh a = MeshOf(gos[0]), b = MeshOf(gos[1]);
+		Assert.Equal(new[] { 0, 1, 2, 0, 3, 1 }, a.triangles);
+		Assert.Equal(new Vector3(-20, 10, 0), a.vertices[1]);
+		Assert.Equal(1f, a.uv[1].y);
+		Assert.Equal(3, b.triangles.Length);
+		Assert.Equal(a.normals[0], b.normals[0]);
+		Assert.Equal(new Color(1, 0, 0), gos[0].renderer.sharedMaterial.color);
+		Assert.Equal(new Color(1, 0, 0), ((Texture2D)gos[0].renderer.sharedMaterial.mainTexture).GetPixel(0, 0));
+		Assert.Equal("Bumped Diffuse", gos[1].renderer.sharedMaterial.shader.name);
+		Assert.NotNull(gos[1].renderer.sharedMaterial.GetTexture("_BumpMap"));
+		Assert.Equal(0.6f, gos[0].transform.parent.localScale.x, 4);
+
+		FileIO.Load3dSettings(12, 0.3f, 1.8f, true);
+		gos = Import("m.obj", obj);
+		Assert.Single(gos);
+		Assert.Equal(2, MeshOf(gos[0]).subMeshCount);
+		Assert.Equal(9, MeshOf(gos[0]).triangles.Length);
+	}
+
+	[Fact]
+	public void DaeNodeTransformAndTexturedMaterial()
+	{
+		string src = "<source id='{0}'><float_array>{1}</float_array><technique_common><accessor stride='{2}'/></technique_common></source>";
+		string dae = "<COLLADA xmlns='http://www.collada.org/2005/11/COLLADASchema' version='1.4.1'><asset><unit meter='0.5'/><up_axis>Z_UP</up_axis></asset>"
+			+ "<library_images><image id='i'><init_from>t.png</init_from></image></library_images>"
+			+ "<library_effects><effect id='e'><profile_COMMON><newparam sid='s'><surface type='2D'><init_from>i</init_from></surface></newparam>"
+			+ "<newparam sid='p'><sampler2D><source>s</source></sampler2D></newparam><technique sid='c'><lambert><diffuse><texture texture='p'/></diffuse></lambert></technique></profile_COMMON></effect>"
+			+ "<effect id='r'><profile_COMMON><technique sid='c'><lambert><diffuse><color>1 0 0 1</color></diffuse></lambert></technique></profile_COMMON></effect></library_effects>"
+			+ "<library_materials><material id='m' name='wood'><instance_effect url='#e'/></material><material id='n'><instance_effect url='#r'/></material></library_materials>"
+			+ "<library_geometries><geometry id='g'><mesh>" + string.Format(src, "P", "0 0 0 4 0 0 4 0 2 0 0 2", 3) + string.Format(src, "T", "0 0 1 0 1 1 0 1", 2) + string.Format(src, "N", "0 -1 0", 3)
+			+ "<vertices id='V'><input semantic='POSITION' source='#P'/></vertices>"
+			+ "<polylist material='A'><input semantic='VERTEX' source='#V' offset='0'/><input semantic='TEXCOORD' source='#T' offset='1'/><vcount>4</vcount><p>0 0 1 1 2 2 3 3</p></polylist>"
+			+ "<triangles material='B'><input semantic='VERTEX' source='#V' offset='0'/><input semantic='NORMAL' source='#N' offset='1'/><p>0 0 1 0 3 0</p></triangles></mesh></geometry></library_geometries>"
+			+ "<library_visual_scenes><visual_scene id='v'><node name='box'><translate>0 0 10</translate><rotate>0 0 1 90</rotate><instance_geometry url='#g'><bind_material><technique_common>"
+			+ "<instance_material symbol='A' target='#m'/><instance_material symbol='B' target='#n'/></technique_common></bind_material></instance_geometry></node></visual_scene></library_visual_scenes></COLLADA>";
+		GameObject box = Import("d.dae", dae).Single();
+		Mesh m = MeshOf(box);
+		Assert.Equal("box", box.name);
+		Assert.Equal(new[] { 0, 1, 2, 0, 3, 1, 4, 5, 6 }, m.triangles);
+		Assert.Equal(new Vector3(0, 6, -2), m.vertices[1]);
+		Assert.Equal(new Vector3(-1, 0, 0), m.normals[4]);
+		Assert.Equal(new[] { "wood", "n" }, box.renderer.sharedMaterials.Select(x => x.name));
+		Assert.Equal(new Color(1, 0, 0), ((Texture2D)box.renderer.sharedMaterials[0].mainTexture).GetPixel(0, 0));
+		Assert.Equal(new Color(1, 0, 0), box.renderer.sharedMaterials[1].color);
+		Assert.Equal(Vector3.one, box.transform.parent.localScale);
+	}
+
+	[Fact]
+	public void MissingOrBrokenFileFails()
+	{
+		foreach (string f in new[] { "none.obj", "bad.obj", "bad.dae" })
+		{
+			got = null;
+			File.WriteAllText(Path.Combine(Root, "bad.obj"), "v 1 2\nf 1 2 3\n");
+			File.WriteAllText(Path.Combine(Root, "bad.dae"), "<COLLADA>");
+			FileIO.Load3d(Path.Combine(Root, f), true, false, g => got = g);
+			Assert.Contains(Resources.FindObjectsOfTypeAll(typeof(GameObject)), o => o.name + Path.GetExtension(f) == f);
+			Frames(2);
+			Assert.Null(got);
+			Assert.DoesNotContain(Resources.FindObjectsOfTypeAll(typeof(GameObject)), o => o.name + Path.GetExtension(f) == f);
+		}
+	}
+}
