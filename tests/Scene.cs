@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -16,12 +17,22 @@ public class Scene
 	{
 		foreach (Type t in new[] { typeof(FileIO), typeof(Toolset), typeof(AssetManager), typeof(UndoClass) })
 		{
-			t.TypeInitializer.Invoke(null, null);
+			Rerun(t);
 		}
 		FGUI.LOCKMOUSE = false;
 		Data = Directory.CreateDirectory(Path.Combine(Root, "Data")).FullName;
 		Program.Setup(Data);
 		FileIO.PreInit();
+	}
+
+	//runs a type initializer again (reflection's Invoke runs it only once)
+	protected static void Rerun(Type t)
+	{
+		DynamicMethod d = new DynamicMethod("Rerun", null, null, t, true);
+		ILGenerator il = d.GetILGenerator();
+		il.Emit(OpCodes.Call, t.TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		d.Invoke(null, null);
 	}
 
 	protected static void Frames(int n = 1)
