@@ -7,6 +7,23 @@ public class ModelTests : Scene
 {
 	GameObject[] got;
 
+	public ModelTests()
+	{
+		FileIO.ProjectSilentCreate("p", Root, false);
+		Frames(2);
+	}
+
+	//saves the project, opens it again and finds the model in it
+	Transform Reopen(string model)
+	{
+		FileIO.ProjectSave();
+		Frames(2);
+		Host.Clear();
+		FileIO.ProjectSilentLoad("p", Root);
+		Frames(2);
+		return FileIO.ProjectGO.transform.Cast<Transform>().Single(t => t.name == model);
+	}
+
 	//writes the model file, with the picture t.png beside it, and imports it with a collider and a callback
 	GameObject[] Import(string file, string text)
 	{
@@ -44,6 +61,10 @@ public class ModelTests : Scene
 		Assert.Equal("Bumped Diffuse", gos[1].renderer.sharedMaterial.shader.name);
 		Assert.NotNull(gos[1].renderer.sharedMaterial.GetTexture("_BumpMap"));
 		Assert.Equal(0.6f, gos[0].transform.parent.localScale.x, 4);
+		Transform back = Reopen("m");
+		Assert.Equal(new[] { 6, 3 }, back.Cast<Transform>().Select(t => MeshOf(t.gameObject).triangles.Length));
+		Assert.Equal(new Color(1, 0, 0), ((Texture2D)back.GetChild(0).renderer.sharedMaterial.mainTexture).GetPixel(0, 0));
+		Assert.Equal(0.6f, back.localScale.x, 4);
 
 		FileIO.Load3dSettings(12, 0.3f, 1.8f, true);
 		gos = Import("m.obj", obj);
@@ -74,10 +95,11 @@ public class ModelTests : Scene
 		Assert.Equal(new[] { 0, 1, 2, 0, 3, 1, 4, 5, 6 }, m.triangles);
 		Assert.Equal(new Vector3(0, 6, -2), m.vertices[1]);
 		Assert.Equal(new Vector3(-1, 0, 0), m.normals[4]);
-		Assert.Equal(new[] { "wood", "n" }, box.renderer.sharedMaterials.Select(x => x.name));
+		Assert.Equal(new[] { "(User) wood", "(User) n" }, box.renderer.sharedMaterials.Select(x => x.name));
 		Assert.Equal(new Color(1, 0, 0), ((Texture2D)box.renderer.sharedMaterials[0].mainTexture).GetPixel(0, 0));
 		Assert.Equal(new Color(1, 0, 0), box.renderer.sharedMaterials[1].color);
 		Assert.Equal(Vector3.one, box.transform.parent.localScale);
+		Assert.Equal(m.vertices, MeshOf(Reopen("d").GetChild(0).gameObject).vertices);
 	}
 
 	[Fact]
