@@ -37,6 +37,13 @@ public class DialogTests : Scene
 		return Host.Controls.Any(c => c.Kind == "Window" && c.Text == FileIO.FBTitle);
 	}
 	
+	//a new project, opened
+	void Open(string name)
+	{
+		FileIO.ProjectSilentCreate(name, Root, false);
+		Frames();
+	}
+	
 	//a library of one model beside the data folder, read as the app starts
 	void Library(string dir, string name)
 	{
@@ -61,25 +68,115 @@ public class DialogTests : Scene
 		Type("My Room", "Create");
 		Frames();
 		Assert.True(File.Exists(Path.Combine(Root, "my_room_(SPACE)", FileIO.projectdatafile)));
+		Assert.Equal("My Room", FileIO.CurProjectName);
 		Assert.Contains("My Room::", File.ReadAllText(Path.Combine(Data, "CurrentProjects.log")));
 		Assert.False(DialogOpen());
 	}
 	
 	[Fact]
-	public void LibraryModelIsPicked()
+	public void ObjAndPngArePickedInAFolder()
+	{
+		Open("Imports");
+		string dir = Directory.CreateDirectory(Path.Combine(Root, "In")).FullName;
+		File.WriteAllText(Path.Combine(dir, "box.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+		File.WriteAllBytes(Path.Combine(dir, "red.png"), new Texture2D(2, 2).EncodeToPNG());
+		File.WriteAllText(Path.Combine(dir, "hall.dae"), string.Empty);
+		GameObject[] got = null;
+		FileIO.Load3d(false, true, g => got = g);
+		Frames();
+		Browse(dir);
+		Assert.Contains(Host.Controls, c => c.Text == "hall.dae");
+		Assert.DoesNotContain(Host.Controls, c => c.Text == "red.png");
+		Press("box.obj");
+		Frames();
+		Assert.Equal("box", got[0].transform.parent.name);
+		Assert.Same(FileIO.ProjectGO.transform, got[0].transform.parent.parent);
+		Assert.True(File.Exists(Path.Combine(FileIO.CurProjectFolder, "Meshes", got[0].GetComponent<MeshFilter>().sharedMesh.name + ".mesh")));
+		//the dialog opens where the last one was left
+		FileIO.LoadTexture(g => got = g);
+		Frames();
+		Assert.DoesNotContain(Host.Controls, c => c.Text == "box.obj");
+		Press("red.png");
+		Frames();
+		Assert.Equal(2, got[0].GetComponent<Image_Load>().Image.width);
+		Assert.True(File.Exists(Path.Combine(FileIO.CurProjectFolder, "Textures", "(User) red.png")));
+	}
+	
+	[Fact]
+	public void ListedProjectOpens()
+	{
+		Open("Kitchen");
+		Open("Garden");
+		FileIO.ProjectsMenu();
+		Frames();
+		Press("Kitchen");
+		Frames();
+		Assert.Equal("Project:Kitchen", FileIO.ProjectGO.name);
+		Assert.Equal(Path.Combine(Root, "kitchen_(SPACE)"), FileIO.CurProjectFolder);
+		Assert.False(DialogOpen());
+	}
+	
+	[Fact]
+	public void ImageSavedUnderTypedName()
+	{
+		AssetManager.CurrentImageToSave = new Texture2D(3, 2);
+		FileIO.SaveTexture();
+		Frames();
+		Browse(Root);
+		Type("shot", "Save");
+		Frames();
+		Assert.Equal(3, Image_Load.Read(Path.Combine(Root, "shot.png")).width);
+		Assert.False(DialogOpen());
+	}
+	
+	[Fact]
+	public void ProjectSavedAsAnother()
+	{
+		Open("First");
+		new GameObject("Lamp").transform.parent = FileIO.ProjectGO.transform;
+		GameObject box = new GameObject("Box");
+		box.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Tri" };
+		FileIO.SaveMeshesToProject(new[] { box }, false);
+		FileIO.SaveTextureToProject(new Texture2D(2, 2) { name = "Dots" }, false, false);
+		FileIO.ProjectSaveAs();
+		Frames();
+		Browse(Root);
+		Type("Second Room", "Save");
+		Frames();
+		string dir = Path.Combine(Root, "second_room_(SPACE)");
+		Assert.Equal(dir, FileIO.CurProjectFolder);
+		Assert.True(File.Exists(Path.Combine(dir, "Meshes", "Tri.mesh")));
+		Assert.True(File.Exists(Path.Combine(dir, "Textures", "(User) Dots.png")));
+		Assert.Contains("Second Room::" + dir, File.ReadAllLines(Path.Combine(Data, "CurrentProjects.log")));
+		Assert.Contains("\"Lamp\"", File.ReadAllText(Path.Combine(dir, FileIO.projectdatafile)));
+	}
+	
+	[Fact]
+	public void LibraryModelIsPickedSavedAndBack()
 	{
 		Library("Chairs", "Chair");
+		Open("Lib");
+		Assert.Equal(2, FileIO.LibElements[0].Thumbnail.width);
 		GameObject[] got = null;
 		FileIO.LoadFromLibrary(g => got = g);
 		Frames();
 		Press("Chairs");
 		Press("Chair");
 		Frames();
-		Assert.Equal("Chair" + FileIO.ABPrefabName, got[0].name);
-		Assert.Equal("Chair", got[0].transform.parent.name);
-		Assert.Equal(3, got[0].GetComponent<MeshFilter>().sharedMesh.vertexCount);
-		Assert.Equal("Chair", got[0].renderer.sharedMaterial.name);
-		Assert.Contains(got[0].renderer.sharedMaterial, AssetManager.UserMaterial);
 		Assert.False(DialogOpen());
+		Assert.Equal("Chair" + FileIO.ABPrefabName, got[0].name);
+		Assert.Same(FileIO.ProjectGO.transform, got[0].transform.parent.parent);
+		Assert.Equal(3, got[0].GetComponent<MeshFilter>().sharedMesh.vertexCount);
+		Assert.Contains(got[0].renderer.sharedMaterial, AssetManager.UserMaterial);
+		got[0].transform.position = new Vector3(1, 2, 3);
+		FileIO.ProjectSave();
+		Frames();
+		Host.Clear();
+		FileIO.ProjectSilentLoad("Lib", Root);
+		Frames(2);
+		Transform back = FileIO.ProjectGO.GetComponentsInChildren<Transform>().Single(t => t.name.Contains(FileIO.ABPrefabName));
+		Assert.Equal(new Vector3(1, 2, 3), back.position);
+		Assert.Equal("Chair", back.renderer.sharedMaterial.name);
+		Assert.Single(FileIO.ProjectGO.transform.Cast<Transform>());
 	}
 }

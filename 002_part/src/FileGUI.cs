@@ -107,19 +107,20 @@ public class FileGUI : MonoBehaviour
 	
 	void Act(int no, string folder)
 	{
-		string target = folder + Path.DirectorySeparatorChar + fname;
+		string target = folder + Path.DirectorySeparatorChar;
 		if(no == 1)
 		{
 			FileIO.ProjectSilentCreate(fname, folder, false);
 		}
 		else if(no == 5)
 		{
-			FileIO.path = target.EndsWith(".png") ? target : target + ".png";
+			FileIO.path = target + fname + (fname.EndsWith(".png") ? string.Empty : ".png");
 			FileIO.SaveHandle();
 		}
 		else
 		{
-			target += FileIO.projectfolderamend;
+			//a folder named as ProjectSilentCreate names it
+			target += fname.ToLower().Replace(" ", "_") + FileIO.projectfolderamend;
 			FileIO.ProjectCreate(fname, target);
 			FileIO.ProjectCopyData(target);
 			FileIO.CurProjectFolder = target;

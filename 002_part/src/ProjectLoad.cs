@@ -54,6 +54,13 @@ public class ProjectLoad : MonoBehaviour
 				int p = int.Parse(((XmlElement)hier[made.Count]).GetAttribute("parent"));
 				made.Add(Rebuild(d, p < 0 ? transform : made[p]));
 			}
+			//library objects load from their bundles again
+			foreach (XmlElement l in doc.SelectNodes("//LibAsset_Data/Lib"))
+			{
+				AssetBundleLoad ab = Rebuild(l, transform).gameObject.AddComponent<AssetBundleLoad>();
+				ab.BundlePath = l.GetAttribute("path");
+				ab.InstantiateGO = true;
+			}
 			FileIO.LastLoaded = new GameObject[] { gameObject };
 			FileIO.Loaded(true);
 		}

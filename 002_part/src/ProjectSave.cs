@@ -18,6 +18,7 @@ public class ProjectSave : MonoBehaviour
 	static System.Type[] plain = { typeof(int), typeof(float), typeof(bool), typeof(string), typeof(Color), typeof(Vector3), typeof(Quaternion) };
 	List<GameObject> objs = new List<GameObject>();
 	List<int> parents = new List<int>();
+	List<Transform> libs = new List<Transform>();
 	
 	void Awake()
 	{
@@ -50,12 +51,16 @@ public class ProjectSave : MonoBehaviour
 		Destroy(gameObject);
 	}
 	
-	//every object under t, parents first; a prefab copy's children come from its prefab, library copies are not ours
+	//every object under t, parents first; a prefab copy's children come from its prefab, a library object's from its bundle
 	void Walk(Transform t, int parent)
 	{
 		foreach (Transform c in t)
 		{
-			if (!c.name.Contains(FileIO.ABPrefabName))
+			if (c.GetComponent<AssetBundleLoad>() != null)
+			{
+				libs.AddRange(c.Cast<Transform>());
+			}
+			else if (!c.name.Contains(FileIO.ABPrefabName))
 			{
 				objs.Add(c.gameObject);
 				parents.Add(parent);
@@ -94,7 +99,13 @@ public class ProjectSave : MonoBehaviour
 		Add(info, "BGColor", string.Join(":", Toolset.BGColor.r, Toolset.BGColor.g, Toolset.BGColor.b, Toolset.BGColor.a));
 		Add(info, "ACColor", string.Join(":", Toolset.AmbientColor.r, Toolset.AmbientColor.g, Toolset.AmbientColor.b, Toolset.AmbientColor.a));
 		XmlElement hier = Add(root, "Scene_Heirarchy", null), data = Add(root, "GameObject_Data", null), matdata = Add(root, "Material_Data", null);
-		Add(root, "LibAsset_Data", null).IsEmpty = false;
+		XmlElement libdata = Add(root, "LibAsset_Data", null);
+		libdata.IsEmpty = false;
+		//a library copy: its bundle and its pose, which its new loader object takes
+		foreach (Transform l in libs)
+		{
+			Add(libdata, "Lib", null, "name", l.parent.name, "path", l.parent.GetComponent<AssetBundleLoad>().BundlePath, "pos", Enc(l.position), "rot", Enc(l.rotation), "scale", Enc(l.lossyScale));
+		}
 		List<Material> mats = new List<Material>();
 		for (int i = 0; i < objs.Count; i++)
 		{
