@@ -11,6 +11,12 @@ public class AssetBundleLoad : MonoBehaviour
 	void Start()
 	{
 		AssetBundle ab = AssetBundle.CreateFromFile(BundlePath);
+		if(ab == null)
+		{
+			Destroy(gameObject);
+			FileIO.Loaded(false);
+			return;
+		}
 		if(InstantiateGO)
 		{
 			GameObject go = (GameObject)Instantiate(ab.mainAsset);
