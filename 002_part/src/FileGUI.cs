@@ -15,7 +15,7 @@ public class FileGUI : MonoBehaviour
 	{
 		//this window takes input while the others are locked
 		GUI.enabled = true;
-		FGUI.Window(98, new Rect((Screen.width - 480) / 2, (Screen.height - 400) / 2, 480, 400), Browse, FileIO.FBTitle);
+		FGUI.Window(100, new Rect((Screen.width - 480) / 2, (Screen.height - 400) / 2, 480, 400), Browse, FileIO.FBTitle);
 	}
 	
 	void Browse(int id)

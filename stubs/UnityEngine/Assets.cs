@@ -196,7 +196,6 @@ namespace UnityEngine
 			set { sharedMaterials = value; }
 		}
 
-		public Material material { get { return materials[0]; } set { materials = new[] { value }; } }
 		public Material sharedMaterial { get { return sharedMaterials.FirstOrDefault(); } set { sharedMaterials = new[] { value }; } }
 	}
 
@@ -223,7 +222,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool useGravity = true;
-		public bool isKinematic;
 	}
 
 	public class TextMesh : Component
@@ -233,8 +231,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public Color backgroundColor;
-
 		//the first camera tagged MainCamera
 		public static Camera main
 		{

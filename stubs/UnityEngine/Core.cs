@@ -75,15 +75,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Instantiate(original);
-			GameObject go = o as GameObject ?? ((Component)o).gameObject;
-			go.transform.position = position;
-			go.transform.rotation = rotation;
-			return o;
-		}
-
 		//copies the object tree and the public fields of its components; references into the tree point at the copies
 		public static Object Instantiate(Object original)
 		{
@@ -233,11 +224,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return components.FirstOrDefault(type.IsInstanceOfType);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> found = components.OfType<T>().ToList();
@@ -280,15 +266,6 @@ namespace UnityEngine
 				Debug.Log("SendMessage " + methodName + " has no receiver on " + name);
 			}
 		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-			foreach (Transform t in transform.children.ToArray())
-			{
-				t.gameObject.BroadcastMessage(methodName, options);
-			}
-		}
 	}
 
 	public partial class Component : Object
@@ -301,7 +278,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
 
@@ -347,9 +323,7 @@ namespace UnityEngine
 		internal List<Transform> children = new List<Transform>();
 
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public Transform root { get { return _parent == null ? this : _parent.root; } }
 
 		//keeps the world pose
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }

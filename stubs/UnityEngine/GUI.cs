@@ -23,7 +23,6 @@ namespace UnityEngine
 	public class GUIStyleState
 	{
 		public Texture2D background;
-		public Color textColor = Color.black;
 	}
 
 	public class GUIStyle
@@ -144,7 +143,6 @@ namespace UnityEngine
 		public static void Label(string text, GUIStyle style = null) { GUI.Label(Next(text, style ?? GUI.skin.label), text, style); }
 		public static bool Toggle(bool value, string text, GUIStyle style = null) { return GUI.Toggle(Next(text, style ?? GUI.skin.toggle), value, text, style); }
 		public static string TextField(string text, int maxLength = -1, GUIStyle style = null) { return GUI.TextField(Next(text, style ?? GUI.skin.textField), text, maxLength, style); }
-		public static string TextField(string text, GUIStyle style) { return TextField(text, -1, style); }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue) { return GUI.HorizontalSlider(Next(string.Empty, GUI.skin.horizontalSlider), value, leftValue, rightValue); }
 	}
 }

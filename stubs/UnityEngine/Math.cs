@@ -74,12 +74,6 @@ namespace UnityEngine
 			return new Quaternion(a.x, a.y, a.z, (float)Math.Cos(h));
 		}
 
-		//z, then x, then y, as Unity turns
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, new Vector3(1, 0, 0)) * AngleAxis(z, Vector3.forward);
-		}
-
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
 		{
 			Vector3 f = forward.normalized, r = Vector3.Cross(up, f).normalized, u = Vector3.Cross(f, r);
