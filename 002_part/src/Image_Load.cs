@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Loads an image on its first frame, then removes its object. A project load's callback gets
+/// Loads an image on its first frame, then removes its object. The load's callback gets
 /// this object in FileIO.LastLoaded and reaches the texture through Image (the object goes at
 /// the end of that frame).
 /// </summary>
