@@ -234,11 +234,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public void SetActive(bool value)
-		{
-			activeSelf = value;
-		}
-
 		public void SetActiveRecursively(bool value)
 		{
 			activeSelf = value;
