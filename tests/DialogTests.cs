@@ -129,26 +129,49 @@ public class DialogTests : Scene
 		Assert.False(DialogOpen());
 	}
 	
+	void SaveAs(string name)
+	{
+		FileIO.ProjectSaveAs();
+		Frames();
+		Browse(Root);
+		Type(name, "Save");
+		Frames();
+	}
+	
 	[Fact]
 	public void ProjectSavedAsAnother()
 	{
-		Open("First");
+		Open("Kitchen");
 		new GameObject("Lamp").transform.parent = FileIO.ProjectGO.transform;
 		GameObject box = new GameObject("Box");
 		box.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Tri" };
 		FileIO.SaveMeshesToProject(new[] { box }, false);
 		FileIO.SaveTextureToProject(new Texture2D(2, 2) { name = "Dots" }, false, false);
-		FileIO.ProjectSaveAs();
+		FileIO.ProjectSave();
 		Frames();
-		Browse(Root);
-		Type("Second Room", "Save");
-		Frames();
-		string dir = Path.Combine(Root, "second_room_(SPACE)");
+		string kitchen = Path.Combine(Root, "kitchen_(SPACE)");
+		string[] before = Directory.GetFiles(kitchen, "*", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray();
+		//a name already in the folder gets a free folder of its own
+		SaveAs("Kitchen");
+		string dir = Path.Combine(Root, "kitchen_1_(SPACE)");
 		Assert.Equal(dir, FileIO.CurProjectFolder);
+		Assert.Equal(before, Directory.GetFiles(kitchen, "*", SearchOption.AllDirectories).Select(File.ReadAllText));
 		Assert.True(File.Exists(Path.Combine(dir, "Meshes", "Tri.mesh")));
 		Assert.True(File.Exists(Path.Combine(dir, "Textures", "(User) Dots.png")));
-		Assert.Contains("Second Room::" + dir, File.ReadAllLines(Path.Combine(Data, "CurrentProjects.log")));
 		Assert.Contains("\"Lamp\"", File.ReadAllText(Path.Combine(dir, FileIO.projectdatafile)));
+		SaveAs("Den/West");
+		Assert.True(Directory.Exists(Path.Combine(Root, "den west_(SPACE)")));
+		Assert.False(Directory.Exists(Path.Combine(Root, "den")));
+		SaveAs("Studio Spare");
+		Assert.Equal("Project:Studio Spare", FileIO.ProjectGO.name);
+		//registered: still listed after another project is opened, and found by name
+		Open("Garden");
+		dir = Path.Combine(Root, "studio_spare_(SPACE)");
+		Assert.Contains("Studio Spare::" + dir, File.ReadAllLines(Path.Combine(Data, "CurrentProjects.log")));
+		FileIO.ProjectSilentLoad("Studio Spare", Root);
+		Frames(2);
+		Assert.Equal(dir, FileIO.CurProjectFolder);
+		Assert.Contains(FileIO.ProjectGO.transform.Cast<Transform>(), t => t.name == "Lamp");
 	}
 	
 	[Fact]

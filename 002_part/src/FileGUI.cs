@@ -119,12 +119,14 @@ public class FileGUI : MonoBehaviour
 		}
 		else
 		{
-			//a folder named as ProjectSilentCreate names it
-			target += fname.ToLower().Replace(" ", "_") + FileIO.projectfolderamend;
+			//a free folder named as ProjectSilentCreate names it, registered and shown as a loaded project is
+			target += FileIO.ProjectFolderName(fname, folder, false) + FileIO.projectfolderamend;
 			FileIO.ProjectCreate(fname, target);
 			FileIO.ProjectCopyData(target);
 			FileIO.CurProjectFolder = target;
 			FileIO.CurProjectName = fname;
+			FileIO.ProjectRegister();
+			FileIO.ProjectGO.name = "Project:" + fname;
 			FileIO.ProjectSave();
 		}
 		FileIO.CloseGUI();

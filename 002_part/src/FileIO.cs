@@ -442,10 +442,9 @@ public class FileIO : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Builds a folder name from name: lower-cased, spaces turned to underscores, listed characters
-	/// turned to spaces, runs of whitespace collapsed to one. The project is created under path as
-	/// foldername plus "_(SPACE)" and then loaded. With replace the existing folder name is reused
-	/// and ProjectCreate writes over its data file.
+	/// Creates the project under path in the folder ProjectFolderName names, plus "_(SPACE)", and
+	/// then loads it. With replace the existing folder name is reused and ProjectCreate writes over
+	/// its data file.
 	/// </summary>
 	public static void ProjectSilentCreate(string name, string path, bool replace)
 	{
@@ -455,30 +454,8 @@ public class FileIO : MonoBehaviour
 		#region Directory Setup
 		if (OS != 3)
 		{
-			//establish a correct directory
-			string foldername = name.ToLower();
-			foldername = foldername.Replace(" ", "_");
-			
-			//clean lettercase and check for 'illegal' entries - just a simple removal of problematic characters
-			var regexSearch = "[\\*/:<>?|\"-&#]";
-			var replaceChar = " ";
-				
-			var regex = new Regex(regexSearch);
-			foldername = Regex.Replace(regex.Replace(foldername, replaceChar), @"\s+", " ");
-
-			#region generate new folder name
-			//some more painstaking checks for duplicate / overwrite issues here
-			char sep = Path.DirectorySeparatorChar;
-			string targetslash = sep.ToString();
-
-			if (!replace)
-			{
-				// Example: with "room_(SPACE)" already present, the folder becomes "room_1". A
-				// name such as "room_2" first loses its numeric suffix and then counts up from _1.
-				foldername = GenerateFolderName(path + targetslash,foldername, projectfolderamend);
-			}
-			#endregion
-			
+			string foldername = ProjectFolderName(name, path, replace);
+			string targetslash = Path.DirectorySeparatorChar.ToString();
 			#endregion
 			
 			//create the project register and data file
@@ -488,6 +465,40 @@ public class FileIO : MonoBehaviour
 			FileIO.path = path + targetslash + foldername + projectfolderamend + targetslash + projectdatafile;
 			LoadHandle();
 		}
+	}
+	
+	/// <summary>
+	/// Builds a folder name from name: lower-cased, spaces turned to underscores, listed characters
+	/// turned to spaces, runs of whitespace collapsed to one. Without replace, a name whose folder
+	/// is already under path gets a free one from GenerateFolderName.
+	/// </summary>
+	public static string ProjectFolderName(string name, string path, bool replace)
+	{
+		//establish a correct directory
+		string foldername = name.ToLower();
+		foldername = foldername.Replace(" ", "_");
+		
+		//clean lettercase and check for 'illegal' entries - just a simple removal of problematic characters
+		var regexSearch = "[\\*/:<>?|\"-&#]";
+		var replaceChar = " ";
+			
+		var regex = new Regex(regexSearch);
+		foldername = Regex.Replace(regex.Replace(foldername, replaceChar), @"\s+", " ");
+
+		#region generate new folder name
+		//some more painstaking checks for duplicate / overwrite issues here
+		char sep = Path.DirectorySeparatorChar;
+		string targetslash = sep.ToString();
+
+		if (!replace)
+		{
+			// Example: with "room_(SPACE)" already present, the folder becomes "room_1". A
+			// name such as "room_2" first loses its numeric suffix and then counts up from _1.
+			foldername = GenerateFolderName(path + targetslash,foldername, projectfolderamend);
+		}
+		#endregion
+		
+		return foldername;
 	}
 	
 	/// <summary>
@@ -521,15 +532,7 @@ public class FileIO : MonoBehaviour
 				if(p.name == name)
 				{
 					//establish a correct directory
-					string foldername = name.ToLower();
-					foldername = foldername.Replace(" ", "_");
-
-					//clean lettercase and check for 'illegal' entries - just a simple removal of problematic characters
-					var regexSearch = "[\\*/:<>?|\"-&#]";
-					var replaceChar = " ";
-					
-					var regex = new Regex(regexSearch);
-					foldername = Regex.Replace(regex.Replace(foldername, replaceChar), @"\s+", " ");
+					string foldername = ProjectFolderName(name, tpath, true);
 					
 					//check and go check it can really be loaded
 					if (System.IO.Directory.Exists(tpath + targetslash + foldername + projectfolderamend))
