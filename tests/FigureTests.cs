@@ -82,6 +82,31 @@ public class FigureTests : Scene
 	}
 
 	[Fact]
+	public void UndoSkipsFiguresOfAClosedProject()
+	{
+		FileIO.ProjectSilentCreate("Old", Root, false);
+		Frames();
+		Figure old = fig.GetComponent<Figure>();
+		fig.transform.parent = FileIO.ProjectGO.transform;
+		Host.Answer("NameTextfield", "Ann");
+		Frames();
+		FileIO.ProjectSilentCreate("New", Root, false);
+		Frames();
+		fig = Toolset.Place(Program.FigurePrefab, Vector3.zero, false);
+		Frames(2);
+		Host.Answer("toggle", false);
+		Frames();
+		UndoClass.Undo();
+		Assert.True(Part("Body").rigidbody.useGravity);
+		//the new figure's other steps, then nothing: the old figure's steps went with it
+		for (int i = 0; i < UndoClass.UndoLength; i++)
+		{
+			UndoClass.Undo();
+		}
+		Assert.Equal("Ann", old.CharacterName);
+	}
+
+	[Fact]
 	public void PoseRecordedAndRestored()
 	{
 		Figure f = fig.GetComponent<Figure>();

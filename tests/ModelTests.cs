@@ -13,7 +13,9 @@ public class ModelTests : Scene
 		Frames(2);
 	}
 
-	//saves the project, opens it again and finds the model in it
+	const string Src = "<source id='{0}'><float_array>{1}</float_array><technique_common><accessor stride='{2}'/></technique_common></source>";
+
+	//saves the project, opens it again and finds the model in it, the last one of that name
 	Transform Reopen(string model)
 	{
 		FileIO.ProjectSave();
@@ -21,7 +23,7 @@ public class ModelTests : Scene
 		Host.Clear();
 		FileIO.ProjectSilentLoad("p", Root);
 		Frames(2);
-		return FileIO.ProjectGO.transform.Cast<Transform>().Single(t => t.name == model);
+		return FileIO.ProjectGO.transform.Cast<Transform>().Last(t => t.name == model);
 	}
 
 	//writes the model file, with the picture t.png beside it, and imports it with a collider and a callback
@@ -69,21 +71,63 @@ public class ModelTests : Scene
 		FileIO.Load3dSettings(12, 0.3f, 1.8f, true);
 		gos = Import("m.obj", obj);
 		Assert.Single(gos);
-		Assert.Equal(2, MeshOf(gos[0]).subMeshCount);
-		Assert.Equal(9, MeshOf(gos[0]).triangles.Length);
+		Mesh one = MeshOf(gos[0]);
+		Assert.Equal(2, one.subMeshCount);
+		Assert.Equal(9, one.triangles.Length);
+		//each material keeps its own triangles through saving and reopening
+		Mesh back1 = MeshOf(Reopen("m").GetChild(0).gameObject);
+		Assert.Equal(new[] { one.GetTriangles(0), one.GetTriangles(1) }, new[] { back1.GetTriangles(0), back1.GetTriangles(1) });
+	}
+	
+	//two models with the names that exporters give by default, imported without saving
+	[Fact]
+	public void SameNamedModelsKeepTheirOwnMeshAndColour()
+	{
+		foreach (string m in new[] { "one", "two" })
+		{
+			File.WriteAllText(Path.Combine(Root, m + ".mtl"), "newmtl Material\nKd " + (m == "one" ? "1 0 0" : "0 0 1") + "\n");
+			File.WriteAllText(Path.Combine(Root, m + ".obj"), "mtllib " + m + ".mtl\nv 0 0 0\nv 1 0 0\nv 0 1 0\nv 1 1 0\ng default\nusemtl Material\nf " + (m == "one" ? "1 2 3" : "1 2 4 3") + "\n");
+			FileIO.Load3d(Path.Combine(Root, m + ".obj"));
+			Frames(2);
+		}
+		FileIO.ProjectSave();
+		Frames();
+		Assert.Equal(2, AssetManager.UserMesh.Count);
+		for (int i = 0; i < 2; i++)
+		{
+			foreach (Transform t in FileIO.ProjectGO.transform)
+			{
+				GameObject part = t.GetChild(0).gameObject;
+				Assert.Equal(t.name == "one" ? 3 : 6, part.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
+				Assert.Equal(t.name == "one" ? new Color(1, 0, 0) : new Color(0, 0, 1), part.renderer.sharedMaterial.color);
+			}
+			Reopen("two");
+		}
+	}
+	
+	[Fact]
+	public void TextureNamedByAnotherMachinesPathIsFoundBesideTheModel()
+	{
+		Texture2D blue = new Texture2D(2, 2);
+		blue.SetPixel(0, 0, new Color(0, 0, 1));
+		string dir = Directory.CreateDirectory(Path.Combine(Root, "crate")).FullName;
+		File.WriteAllBytes(Path.Combine(dir, "t.png"), blue.EncodeToPNG());
+		File.WriteAllText(Path.Combine(dir, "c.mtl"), "newmtl w\nmap_Kd C:\\Users\\maker\\Desktop\\crate\\t.png\n");
+		GameObject part = Import(Path.Combine("crate", "c.obj"), "mtllib c.mtl\nv 0 0 0\nv 1 0 0\nv 0 1 0\nusemtl w\nf 1 2 3\n").Single();
+		//not the red t.png in the folder above
+		Assert.Equal(new Color(0, 0, 1), ((Texture2D)part.renderer.sharedMaterial.mainTexture).GetPixel(0, 0));
 	}
 
 	[Fact]
 	public void DaeNodeTransformAndTexturedMaterial()
 	{
-		string src = "<source id='{0}'><float_array>{1}</float_array><technique_common><accessor stride='{2}'/></technique_common></source>";
 		string dae = "<COLLADA xmlns='http://www.collada.org/2005/11/COLLADASchema' version='1.4.1'><asset><unit meter='0.5'/><up_axis>Z_UP</up_axis></asset>"
 			+ "<library_images><image id='i'><init_from>t.png</init_from></image></library_images>"
 			+ "<library_effects><effect id='e'><profile_COMMON><newparam sid='s'><surface type='2D'><init_from>i</init_from></surface></newparam>"
 			+ "<newparam sid='p'><sampler2D><source>s</source></sampler2D></newparam><technique sid='c'><lambert><diffuse><texture texture='p'/></diffuse></lambert></technique></profile_COMMON></effect>"
 			+ "<effect id='r'><profile_COMMON><technique sid='c'><lambert><diffuse><color>1 0 0 1</color></diffuse></lambert></technique></profile_COMMON></effect></library_effects>"
 			+ "<library_materials><material id='m' name='wood'><instance_effect url='#e'/></material><material id='n'><instance_effect url='#r'/></material></library_materials>"
-			+ "<library_geometries><geometry id='g'><mesh>" + string.Format(src, "P", "0 0 0 4 0 0 4 0 2 0 0 2", 3) + string.Format(src, "T", "0 0 1 0 1 1 0 1", 2) + string.Format(src, "N", "0 -1 0", 3)
+			+ "<library_geometries><geometry id='g'><mesh>" + string.Format(Src, "P", "0 0 0 4 0 0 4 0 2 0 0 2", 3) + string.Format(Src, "T", "0 0 1 0 1 1 0 1", 2) + string.Format(Src, "N", "0 -1 0", 3)
 			+ "<vertices id='V'><input semantic='POSITION' source='#P'/></vertices>"
 			+ "<polylist material='A'><input semantic='VERTEX' source='#V' offset='0'/><input semantic='TEXCOORD' source='#T' offset='1'/><vcount>4</vcount><p>0 0 1 1 2 2 3 3</p></polylist>"
 			+ "<triangles material='B'><input semantic='VERTEX' source='#V' offset='0'/><input semantic='NORMAL' source='#N' offset='1'/><p>0 0 1 0 3 0</p></triangles></mesh></geometry></library_geometries>"
@@ -100,6 +144,17 @@ public class ModelTests : Scene
 		Assert.Equal(new Color(1, 0, 0), box.renderer.sharedMaterials[1].color);
 		Assert.Equal(Vector3.one, box.transform.parent.localScale);
 		Assert.Equal(m.vertices, MeshOf(Reopen("d").GetChild(0).gameObject).vertices);
+	}
+
+	[Fact]
+	public void DaeNormalsStayPerpendicularUnderUnevenScale()
+	{
+		string dae = "<COLLADA xmlns='http://www.collada.org/2005/11/COLLADASchema'><library_geometries><geometry id='g'><mesh>" + string.Format(Src, "P", "0 0 0 1 1 0 0 0 1", 3) + string.Format(Src, "N", "1 -1 0", 3)
+			+ "<vertices id='V'><input semantic='POSITION' source='#P'/></vertices><triangles><input semantic='VERTEX' source='#V' offset='0'/><input semantic='NORMAL' source='#N' offset='1'/><p>0 0 1 0 2 0</p></triangles></mesh></geometry></library_geometries>"
+			+ "<library_visual_scenes><visual_scene id='v'><node name='ramp'><scale>3 1 1</scale><instance_geometry url='#g'/></node></visual_scene></library_visual_scenes></COLLADA>";
+		Mesh m = MeshOf(Import("s.dae", dae).Single());
+		Vector3 face = Vector3.Cross(m.vertices[1] - m.vertices[0], m.vertices[2] - m.vertices[0]).normalized;
+		Assert.All(m.normals, n => Assert.Equal(Vector3.zero, Vector3.Cross(n, face)));
 	}
 
 	[Fact]

@@ -31,9 +31,10 @@ public class UndoClass
 		Step(redosteps, undosteps, "Redo");
 	}
 	
-	//moves the newest step across and hands it back to its component
+	//drops the steps of destroyed components, then moves the newest step across and hands it back to its component
 	static void Step(List<MonoBehaviour> from, List<MonoBehaviour> to, string method)
 	{
+		from.RemoveAll(owner => owner == null);
 		if(from.Count > 0)
 		{
 			MonoBehaviour owner = from[from.Count - 1];

@@ -81,7 +81,7 @@ public class DAE : OBJ
 					offset[a] = o;
 					XElement src = ids[Url(input, "source")];
 					src = a > 0 ? src : ids[Url(src.Elements(ns + "input").First(i => i.Attribute("semantic").Value == "POSITION"), "source")];
-					lists[a].AddRange(Source(src).Select(v => a == 1 ? v : a == 0 ? Tf(m, v, 1) : Tf(m, v, 0).normalized));
+					lists[a].AddRange(Source(src).Select(v => a == 1 ? v : a == 0 ? Tf(m, v, 1) : Normal(m, v)));
 				}
 			}
 			int[] ix = Words(prim.Element(ns + "p").Value).Select(int.Parse).ToArray();
@@ -164,5 +164,12 @@ public class DAE : OBJ
 	static Vector3 Tf(float[] m, Vector3 v, float w)
 	{
 		return new Vector3(m[0] * v.x + m[1] * v.y + m[2] * v.z + m[3] * w, m[4] * v.x + m[5] * v.y + m[6] * v.z + m[7] * w, m[8] * v.x + m[9] * v.y + m[10] * v.z + m[11] * w);
+	}
+	
+	//a normal through a matrix, by the inverse transpose of its 3x3 part: for columns a, b, c, the columns b×c, c×a and a×b over the determinant
+	static Vector3 Normal(float[] m, Vector3 n)
+	{
+		Vector3 a = new Vector3(m[0], m[4], m[8]), b = new Vector3(m[1], m[5], m[9]), c = new Vector3(m[2], m[6], m[10]), bc = Vector3.Cross(b, c);
+		return ((bc * n.x + Vector3.Cross(c, a) * n.y + Vector3.Cross(a, b) * n.z) / (a.x * bc.x + a.y * bc.y + a.z * bc.z)).normalized;
 	}
 }

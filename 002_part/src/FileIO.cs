@@ -1940,9 +1940,9 @@ public class FileIO : MonoBehaviour
 					
 					// Outer loop drops trailing base segments and the inner loop drops leading
 					// file segments, so the first hit keeps the longest base prefix. Example: base
-					// "C:\A\B" and file "X\Y\P.xml" first try "C:\A\X\Y\P.xml", because k stops
-					// before i and the last base segment is never used. That is why a moved
-					// project folder can still be found beside its old location.
+					// "C:\A\B" and file "X\Y\P.xml" first try "C:\A\B\P.xml", then "C:\A\B\Y\P.xml",
+					// and later "C:\A\X\Y\P.xml". So a file named by another machine's path is
+					// found beside the base, and a moved project folder beside its old location.
 					for (int i = strloc.Length - 1; i >= 0; i--)
 					{	
 						for (int j = strbuild.Length - 1; j >= 0; j--)
@@ -1951,7 +1951,7 @@ public class FileIO : MonoBehaviour
 							{
 								System.Text.StringBuilder tmppth = new System.Text.StringBuilder();
 								
-								for (int k = 0; k < i; k++)
+								for (int k = 0; k <= i; k++)
 								{
 									tmppth.Append(strloc[k]).Append(rightslash);
 								}

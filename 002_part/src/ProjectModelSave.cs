@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The project's .mesh files (binary: name, then counted vertices, normals, uv and triangles) and
-/// its png textures.
+/// The project's .mesh files (binary: name, then counted vertices, normals and uv, then the number
+/// of submeshes and each one's counted triangles) and its png textures.
 /// </summary>
 public class ProjectModelSave
 {
@@ -16,10 +16,14 @@ public class ProjectModelSave
 			Write(w, mesh.vertices.SelectMany(v => new[] { v.x, v.y, v.z }).ToArray());
 			Write(w, mesh.normals.SelectMany(v => new[] { v.x, v.y, v.z }).ToArray());
 			Write(w, mesh.uv.SelectMany(v => new[] { v.x, v.y }).ToArray());
-			w.Write(mesh.triangles.Length);
-			foreach (int i in mesh.triangles)
+			w.Write(mesh.subMeshCount);
+			for (int s = 0; s < mesh.subMeshCount; s++)
 			{
-				w.Write(i);
+				w.Write(mesh.GetTriangles(s).Length);
+				foreach (int i in mesh.GetTriangles(s))
+				{
+					w.Write(i);
+				}
 			}
 		}
 	}
@@ -36,7 +40,11 @@ public class ProjectModelSave
 			m.vertices = Vectors(v);
 			m.normals = Vectors(n);
 			m.uv = Enumerable.Range(0, u.Length / 2).Select(i => new Vector2(u[i * 2], u[i * 2 + 1])).ToArray();
-			m.triangles = Enumerable.Range(0, r.ReadInt32()).Select(i => r.ReadInt32()).ToArray();
+			m.subMeshCount = r.ReadInt32();
+			for (int s = 0; s < m.subMeshCount; s++)
+			{
+				m.SetTriangles(Enumerable.Range(0, r.ReadInt32()).Select(i => r.ReadInt32()).ToArray(), s);
+			}
 			m.RecalculateBounds();
 			return m;
 		}

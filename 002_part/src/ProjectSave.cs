@@ -7,9 +7,10 @@ using System.Xml;
 using UnityEngine;
 
 /// <summary>
-/// Saves the open project on its first frame, then removes its object: the objects' assets into
-/// AssetManager, meshes and textures that have no file yet into the project's folders, then
-/// ProjectData.xml. Prefab copies keep only their root and its scripts' plain public fields.
+/// Saves the open project on its first frame, then removes its object: the objects' new meshes,
+/// materials and textures uniquely named and written into the project's folders, all assets shared
+/// through AssetManager, textures that have no file yet written, then ProjectData.xml. Prefab
+/// copies keep only their root and its scripts' plain public fields.
 /// </summary>
 public class ProjectSave : MonoBehaviour
 {
@@ -31,9 +32,13 @@ public class ProjectSave : MonoBehaviour
 		{
 			Walk(FileIO.ProjectGO.transform, -1);
 			GameObject[] gos = objs.Where(o => !o.name.Contains(FileIO.GOPrefabName)).ToArray();
+			//the meshes, materials and textures new to the project get unique names and files first, as an import into the project gives them, then are shared by name
+			Material[] mats = gos.Where(o => o.renderer != null).SelectMany(o => o.renderer.sharedMaterials).Where(m => !AssetManager.UserMaterial.Contains(m)).Distinct().ToArray();
+			FileIO.SaveTexturesToProject(mats.SelectMany(m => TexProps.Select(p => m.GetTexture(p) as Texture2D)).Where(t => t != null && !AssetManager.UserTexture.Contains(t)).Distinct().ToArray(), false, true);
+			FileIO.SaveMeshesToProject(gos.Where(o => o.GetComponent<MeshFilter>() != null && !AssetManager.UserMesh.Contains(o.GetComponent<MeshFilter>().sharedMesh)).ToArray(), false);
+			FileIO.SaveMaterialsToProject(gos.Where(o => o.renderer != null && o.renderer.sharedMaterials.Any(mats.Contains)).ToArray(), false);
 			FileIO.AllUniqueAssetsToManager(gos, false);
-			//only meshes and textures that have no file yet, so saving again writes no second copy
-			FileIO.SaveMeshesToProject(gos.Where(o => o.GetComponent<MeshFilter>() != null && Meshes(new[] { o }).Any(m => !File.Exists(PrjFile(FileIO.projectmeshfolder, m.name + FileIO.projectmeshext)))).ToArray(), true);
+			//only textures that have no file yet, so saving again writes no second copy
 			FileIO.SaveTexturesToProject(AssetManager.UserTexture.Where(t => !File.Exists(PrjFile(FileIO.projecttexturefolder, t.name + ".png"))).ToArray(), false, false);
 			List<string> textures = WriteXml();
 			if (FileIO.DeleteUnusedResourcesOnSave)

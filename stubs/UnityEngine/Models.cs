@@ -7,14 +7,22 @@ namespace UnityEngine
 	public partial class Mesh
 	{
 		int[][] submeshes = new int[0][];
+		int[] all = new int[0];
 
 		public int subMeshCount { get { return submeshes.Length; } set { Array.Resize(ref submeshes, value); } }
 
-		//triangles holds all submeshes one after another, as in Unity
+		//triangles holds all submeshes one after another; set directly, they are the one submesh, as in Unity
+		public int[] triangles { get { return all; } set { all = value; submeshes = new[] { value }; } }
+
 		public void SetTriangles(int[] tris, int submesh)
 		{
 			submeshes[submesh] = tris;
-			triangles = submeshes.Where(s => s != null).SelectMany(s => s).ToArray();
+			all = submeshes.Where(s => s != null).SelectMany(s => s).ToArray();
+		}
+
+		public int[] GetTriangles(int submesh)
+		{
+			return submeshes[submesh] ?? new int[0];
 		}
 	}
 }
