@@ -191,6 +191,17 @@ public class DialogTests : Scene
 		Assert.Same(FileIO.ProjectGO.transform, got[0].transform.parent.parent);
 		Assert.Equal(3, got[0].GetComponent<MeshFilter>().sharedMesh.vertexCount);
 		Assert.Contains(got[0].renderer.sharedMaterial, AssetManager.UserMaterial);
+		//a reflection cubemap's wrap mode is backed up and restored too, and it is no 2D texture to share
+		Cubemap sky = new Cubemap(2, TextureFormat.RGBA32, false) { wrapMode = TextureWrapMode.Clamp };
+		Material shiny = new Material(Shader.Find("Diffuse")) { name = "Shiny" };
+		shiny.SetTexture("_Cube", sky);
+		FileIO.BackUpInternalMats(new[] { shiny });
+		sky.wrapMode = TextureWrapMode.Repeat;
+		FileIO.RestoreInternalMats(new[] { shiny });
+		Assert.Equal(TextureWrapMode.Clamp, sky.wrapMode);
+		FileIO.AllUniqueAssetsToManager(new[] { shiny }, null, false);
+		Assert.DoesNotContain(null, AssetManager.UserTexture);
+		Assert.Same(sky, shiny.GetTexture("_Cube"));
 		got[0].transform.position = new Vector3(1, 2, 3);
 		FileIO.ProjectSave();
 		Frames();

@@ -43,6 +43,16 @@ public class ProjectTests : Scene
 		Frames();
 		Assert.Equal(Path.Combine(dir, "hall_(SPACE)"), FileIO.CurProjectFolder);
 		Assert.Equal("Project:Hall", FileIO.ProjectGO.name);
+		//a project folder that the log has lost is opened, not written over
+		new GameObject("Box").transform.parent = FileIO.ProjectGO.transform;
+		FileIO.ProjectSave();
+		Frames();
+		File.WriteAllText(Path.Combine(Data, "CurrentProjects.log"), string.Empty);
+		FileIO.currentprojects = null;
+		Program.Setup(Data);
+		FileIO.ProjectSilentLoad("Hall", dir);
+		Frames(2);
+		Assert.Equal("Box", Find(FileIO.ProjectGO.transform, "Box").name);
 	}
 	
 	[Fact]

@@ -8,7 +8,7 @@ public class AssetManager
 {
 	public class OrigTextureProps
 	{
-		public Texture2D texture;
+		public Texture texture;
 		public TextureWrapMode wrap;
 	}
 	

@@ -196,9 +196,12 @@ public class FileIO : MonoBehaviour
 				string linetest;
 				while ((linetest = r.ReadLine()) != null)
 				{
-					// A line without "::" makes strlist[1] throw. That lands in the catch below,
-					// so every project already collected is left out of the rewrite.
+					//a line without "::" is skipped, and so left out of the rewrite
 					string[] strlist = Regex.Split(linetest, "::");
+					if (strlist.Length < 2)
+					{
+						continue;
+					}
 
 					//get top level of the project in reverse
 					string projdatafile = strlist[1] + targetslash + projectdatafile;
@@ -503,9 +506,9 @@ public class FileIO : MonoBehaviour
 	
 	/// <summary>
 	/// Looks up name in the project list, rebuilds the same folder name ProjectSilentCreate would,
-	/// and loads from tpath or from a resolved moved location. When nothing is found it creates the
-	/// project in place with replace set. If several entries share the name, the last one decides
-	/// check.
+	/// and loads from tpath or from a resolved moved location. A project folder under tpath that the
+	/// list lacks is loaded too. When nothing is found it creates the project in place with replace
+	/// set. If several entries share the name, the last one decides check.
 	/// </summary>
 	public static void ProjectSilentLoad(string name, string tpath)
 	{
@@ -560,6 +563,14 @@ public class FileIO : MonoBehaviour
 						}
 					}
 				}
+			}
+			
+			//a project folder under tpath that the log has lost is opened, not written over
+			string found = tpath + targetslash + ProjectFolderName(name, tpath, true) + projectfolderamend;
+			if (!check && File.Exists(found + targetslash + projectdatafile))
+			{
+				checkrtn = found;
+				check = true;
 			}
 			
 			if (check)
@@ -963,7 +974,7 @@ public class FileIO : MonoBehaviour
 					//build a 'not-instance' material copy
 					AssetManager.OrigTextureProps origTF = new AssetManager.OrigTextureProps();
 					
-					origTF.texture = nomatmat.GetTexture(testval) as Texture2D;
+					origTF.texture = nomatmat.GetTexture(testval);
 					
 					origTF.wrap = origTF.texture.wrapMode;
 					
@@ -1105,7 +1116,8 @@ public class FileIO : MonoBehaviour
 					}
 				}
 				
-				if (mats[j].HasProperty("_Cube") && mats[j].GetTexture("_Cube") != null)
+				//a cubemap in the reflection slot is no 2D texture to share and stays as it is
+				if (mats[j].HasProperty("_Cube") && mats[j].GetTexture("_Cube") as Texture2D != null)
 				{
 					tmptexref = mats[j].GetTexture("_Cube") as Texture2D;
 					
@@ -1939,13 +1951,14 @@ public class FileIO : MonoBehaviour
 					bool checker = false;
 					
 					// Outer loop drops trailing base segments and the inner loop drops leading
-					// file segments, so the first hit keeps the longest base prefix. Example: base
-					// "C:\A\B" and file "X\Y\P.xml" first try "C:\A\B\P.xml", then "C:\A\B\Y\P.xml",
-					// and later "C:\A\X\Y\P.xml". So a file named by another machine's path is
-					// found beside the base, and a moved project folder beside its old location.
+					// file segments, so the first hit keeps the longest base prefix and then the
+					// longest file suffix. Example: base "C:\A\B" and file "X\Y\P.xml" first try
+					// "C:\A\B\X\Y\P.xml", then "C:\A\B\Y\P.xml", "C:\A\B\P.xml", and later "C:\A\X\Y\P.xml".
+					// So a file named by another machine's path is found beside the base, and a
+					// moved project folder beside its old location.
 					for (int i = strloc.Length - 1; i >= 0; i--)
 					{	
-						for (int j = strbuild.Length - 1; j >= 0; j--)
+						for (int j = 0; j < strbuild.Length; j++)
 						{
 							if (!checker)
 							{

@@ -17,6 +17,15 @@ namespace UnityEngine
 		public int height { get; protected set; }
 	}
 
+	public class Cubemap : Texture
+	{
+		public Cubemap(int width, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			height = width;
+		}
+	}
+
 	public partial class Texture2D : Texture
 	{
 		Color[] pixels;
