@@ -1045,7 +1045,6 @@ public class FileIO : MonoBehaviour
 							
 							//assume all textures from instances have user prefix
 							newusr.name = tmptexref.name + "_MainTex";
-							newusr.name = newusr.name;
 							
 							//write texture and set to AssetManager
 							FileIO.SaveTextureToProject(newusr, false, true);
@@ -1089,7 +1088,6 @@ public class FileIO : MonoBehaviour
 							
 							//assume all textures from instances have user prefix
 							newusr.name = tmptexref.name + "_BumpMap";
-							newusr.name = newusr.name;
 							
 							//write texture and set to AssetManager
 							FileIO.SaveTextureToProject(newusr, false, true);
@@ -1133,7 +1131,6 @@ public class FileIO : MonoBehaviour
 							
 							//assume all textures from instances have user prefix
 							newusr.name = tmptexref.name + "_Cube";
-							newusr.name = newusr.name;
 							
 							//write texture and set to AssetManager
 							FileIO.SaveTextureToProject(newusr, false, true);
@@ -1176,7 +1173,6 @@ public class FileIO : MonoBehaviour
 							
 							//assume all textures from instances have user prefix
 							newusr.name = tmptexref.name + "_Illum";
-							newusr.name = newusr.name;
 							
 							//write texture and set to AssetManager
 							FileIO.SaveTextureToProject(newusr, false, true);
