@@ -2037,10 +2037,10 @@ public class FileIO : MonoBehaviour
 		{
 			var numpart = sname.LastIndexOf("_");
 			var numpartsubbed = sname.Substring(numpart+1,sname.Length-(numpart+1));
-			var numprttst = 0;
-			var numpstst = int.TryParse(numpartsubbed, out numprttst);
+			var number = 0;
+			var isnumber = int.TryParse(numpartsubbed, out number);
 			
-			if (numpstst)
+			if (isnumber)
 			{
 				sname = sname.Replace("_"+numpartsubbed, string.Empty);
 			}
@@ -2077,10 +2077,10 @@ public class FileIO : MonoBehaviour
 		{
 			var numpart = foldername.LastIndexOf("_");
 			var numpartsubbed = foldername.Substring(numpart+1,foldername.Length-(numpart+1));
-			var numprttst = 0;
-			var numpstst = int.TryParse(numpartsubbed, out numprttst);
+			var number = 0;
+			var isnumber = int.TryParse(numpartsubbed, out number);
 			
-			if (numpstst)
+			if (isnumber)
 			{
 				foldername = foldername.Replace("_"+numpartsubbed, string.Empty);
 			}
@@ -2113,16 +2113,16 @@ public class FileIO : MonoBehaviour
 		//check for numbers - remove these and add back in file registry following the regular process
 		if(origname.LastIndexOf("_") != -1)
 		{
-			var lastdot = origname.LastIndexOf("_");
-			var utstamp = origname.Substring(lastdot+1,origname.Length-(lastdot+1));
-			var numpstst = 0;
-			var numpstfnd = int.TryParse(utstamp, out numpstst);
+			var numpart = origname.LastIndexOf("_");
+			var numpartsubbed = origname.Substring(numpart+1,origname.Length-(numpart+1));
+			var number = 0;
+			var isnumber = int.TryParse(numpartsubbed, out number);
 		
-			if (numpstfnd)
+			if (isnumber)
 			{
 				// Replace removes every occurrence of "_<n>", not only the last one, so "a_2b_2"
 				// becomes "ab".
-				origname = origname.Replace("_"+utstamp, string.Empty);
+				origname = origname.Replace("_"+numpartsubbed, string.Empty);
 			}
 					
 		}
