@@ -961,20 +961,20 @@ public class FileIO : MonoBehaviour
 		
 		for (j = 0; j < mats.Length; j++)
 		{
-			Material nomatmat = new Material(mats[j].shader);
-			nomatmat.name = mats[j].name;
-			nomatmat.CopyPropertiesFromMaterial(mats[j]);
-			AssetManager.OriginalMaterials.Add(nomatmat);
+			Material origmat = new Material(mats[j].shader);
+			origmat.name = mats[j].name;
+			origmat.CopyPropertiesFromMaterial(mats[j]);
+			AssetManager.OriginalMaterials.Add(origmat);
 				
 			//test all common textures present in material, initiate on ref if so
 			foreach (string testval in matTexTest)
 			{
-				if (nomatmat.HasProperty(testval) && nomatmat.GetTexture(testval) != null)
+				if (origmat.HasProperty(testval) && origmat.GetTexture(testval) != null)
 				{
 					//build a 'not-instance' material copy
 					AssetManager.OrigTextureProps origTF = new AssetManager.OrigTextureProps();
 					
-					origTF.texture = nomatmat.GetTexture(testval);
+					origTF.texture = origmat.GetTexture(testval);
 					
 					origTF.wrap = origTF.texture.wrapMode;
 					
