@@ -51,7 +51,7 @@ public class DialogTests : Scene
 		Directory.CreateDirectory(Path.Combine(lib, dir));
 		File.WriteAllText(Path.Combine(lib, FileIO.libversiontextfile), "Version: 1.0");
 		File.WriteAllBytes(Path.Combine(lib, dir, name + ".png"), new Texture2D(2, 2).EncodeToPNG());
-		File.WriteAllText(Path.Combine(lib, dir, name + FileIO.AsstBundleExt), name);
+		File.WriteAllText(Path.Combine(lib, dir, name + FileIO.AssetBundleExt), name);
 		Rerun(typeof(FileIO));
 		FileIO.PreInit();
 	}

@@ -35,7 +35,7 @@ public class FileIO : MonoBehaviour
 	private static bool isCallback = false;
 	
 	//for loading and saving assets
-	public const string AsstBundleExt = ".unity3d";
+	public const string AssetBundleExt = ".unity3d";
 	public static GameObject[] LastLoaded;
 	#endregion
 	//define a custom call back method
@@ -1429,7 +1429,7 @@ public class FileIO : MonoBehaviour
 			//land directly in library dialog
 			GUIno = 4;
 						
-			FileExt = AsstBundleExt;
+			FileExt = AssetBundleExt;
 			FBTitle = "Import Library Model";
 			
 			InitGUI();
@@ -1580,7 +1580,7 @@ public class FileIO : MonoBehaviour
 					newle.name = System.IO.Path.GetFileNameWithoutExtension(nameofobj);
 					
 					//set the asset locations for loading
-					newle.Localassetpath = (root.ToString() + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileNameWithoutExtension(nameofobj) + FileIO.AsstBundleExt);
+					newle.Localassetpath = (root.ToString() + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileNameWithoutExtension(nameofobj) + FileIO.AssetBundleExt);
 					
 					//build the directory levels for when the model is added
 					String[] dirname = System.IO.Path.GetDirectoryName(nameofobj).Split(new char[] { System.IO.Path.DirectorySeparatorChar });
@@ -1779,7 +1779,7 @@ public class FileIO : MonoBehaviour
 					}
 					
 					break;
-				case AsstBundleExt:
+				case AssetBundleExt:
 						//new file loader - setup a gameObject
 						go = new GameObject(Path.GetFileNameWithoutExtension(path));
 
