@@ -1498,13 +1498,11 @@ public class FileIO : MonoBehaviour
 			using (StreamReader lv = new StreamReader(textpath))
 			{
 				string linetest = lv.ReadLine();
-				float convtest;
 	
 				string[] strlist = Regex.Split(linetest, ":");
 				linetest = Regex.Replace(strlist[1], @"\s+", string.Empty);
 				// en-US is fixed so that a "." decimal parses the same on every machine.
-				convtest = System.Convert.ToSingle(linetest.Trim(), new CultureInfo("en-US"));
-				currentlibraryversion = convtest;
+				currentlibraryversion = System.Convert.ToSingle(linetest.Trim(), new CultureInfo("en-US"));
 				currentlibpath = LibDI.FullName;
 								
 				lv.Close ();
@@ -1901,9 +1899,7 @@ public class FileIO : MonoBehaviour
 			
 			//find which environment (mac or PC) we are in
 			char sep = Path.DirectorySeparatorChar;
-			string slash = sep.ToString();
-			
-			string rightslash = slash;
+			string rightslash = sep.ToString();
 			
 			string wrongslash;
 			
