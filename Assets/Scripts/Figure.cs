@@ -32,7 +32,7 @@ public class Figure : MonoBehaviour
 	bool cpvisible = true;
 	ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	List<Transform> allchildren = new List<Transform>();
-	float dhOsize = 180;
+	float ExpandedHeight = 180;
 	List<GUIContent> alltextures = new List<GUIContent>();
 	Texture2D ColorEdit;
 	GUIStyle ColorBox;
@@ -109,7 +109,7 @@ public class Figure : MonoBehaviour
 		alltextures.Clear();
 		for (int i = 0;i< Textures.Length;i++)
 		{
-			GUIContent guic = new GUIContent(Textures[i].name.ToString());
+			GUIContent guic = new GUIContent(Textures[i].name);
 			alltextures.Add(guic);
 		}
 		foreach (Transform trans in transform)
@@ -285,7 +285,7 @@ public class Figure : MonoBehaviour
 	{
 		//Must return true if all objects selected are Figure Points and belong to a Figure.
 		bool sValid = true;
-		List<GameObject> dtar = new List<GameObject>();
+		List<GameObject> figures = new List<GameObject>();
 		for (int i = 0;i<Toolset.Selections.Count;i++)
 		{
 			GameObject cobj = Toolset.Selections[i];
@@ -293,9 +293,9 @@ public class Figure : MonoBehaviour
 			// handle must have this figure as its parent.
 			if(cobj.tag == "FController")
 			{
-				if(!dtar.Contains(cobj.transform.parent.gameObject))
+				if(!figures.Contains(cobj.transform.parent.gameObject))
 				{
-					dtar.Add(cobj.transform.parent.gameObject);
+					figures.Add(cobj.transform.parent.gameObject);
 				}
 			}
 			else
@@ -306,7 +306,7 @@ public class Figure : MonoBehaviour
 		}
 		if(sValid)
 		{
-			if(dtar.Count==1 && gameObject == dtar[0])
+			if(figures.Count==1 && gameObject == figures[0])
 			{
 				GetSettings();
 				ShowSettings = true;
@@ -347,7 +347,7 @@ public class Figure : MonoBehaviour
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar)
 			{
-				SettingsHeight = dhOsize;
+				SettingsHeight = ExpandedHeight;
 			}
 			else
 			{
